@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no state. Its constructor does nothing.
+/// </summary>
+class CalriZoAPI {
+    public CalriZoAPI() {
+    }
+
+}
