@@ -1,0 +1,11 @@
+// Stand-in for the outside program jpg2png.exe: jpg2png "<picture>" "<out.png>" saves a JPG or PNG as PNG.
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+
+static class Jpg2Png {
+	static void Main(string[] args) {
+		using (Bitmap picture = new Bitmap(File.OpenRead(args[0])))
+		using (FileStream png = File.Create(args[1])) picture.Save(png, ImageFormat.Png);
+	}
+}
