@@ -101,24 +101,23 @@ public class JobTests : IDisposable {
 	public void SimulateFollowsArcsJogsAndInchesLineByLine() {
 		Start();
 		for (int run = 0; run < 2; run++) {
-			Choose("simulate.nc", "(arcs, a jog, inches)", "G0 X0 Y0 (to the origin)", "G3 X10 Y0 R5", "G3 X0 Y0 I-5 J0", "$J=G91 X5 Y-5", "G20", "G1 X1");
+			Choose("simulate.nc", "(arcs, a jog, inches)", "G0 X0 Y0 (to the origin)", "G2 X5 Y5 R5", "G3 X10 Y0 I0 J-5", "$J=G91 X5 Y-5", "G20", "G1 X1");
 			Click("Button_ExecuteSimulation");
 			Assert.Equal("(25.40, -5.00, 0.00)", Tool);
 		}
 		string[] points = Enumerable.Range(0, Drawing.positionCount).Select(i => Drawing.GetPosition(i).ToString()).ToArray();
-		Assert.True(points.Contains("(5.00, -5.00, 0.00)") && points.Contains("(5.00, 5.00, 0.00)"));
+		Assert.True(points.Contains("(5.00, -5.00, 0.00)") && points.Contains("(1.46, 3.54, 0.00)") && points.Length == 71);
 		Assert.False(Shown("PanelBook"));
 	}
 
 	[Fact]
 	public void FreedrawDrawsAfreshWithoutMovingTheTool() {
 		Start();
-		Choose("freedraw.nc", "G1 X10 Y10", "G1 X20");
+		Choose("freedraw.nc", "G1 X3 Y4");
 		Click("Button_ExecuteSimulation");
 		Choose("freedraw.nc", "G1 X10 Y10", "G1 X20");
 		Click("Button_Freedraw");
-		Assert.Equal(3, Drawing.positionCount);
-		Assert.Equal("(20.00, 10.00, 0.00)", Tool);
+		Assert.Equal((3, "(3.00, 4.00, 0.00)"), (Drawing.positionCount, Tool));
 	}
 
 	[Fact]
