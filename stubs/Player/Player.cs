@@ -51,8 +51,7 @@ public static class Player {
 		Button ok = Child(canvasObject, "Button_OK").AddComponent<Button>();
 		GameObject first = Child(canvasObject, "InputField1"), last = Child(canvasObject, "InputField2");
 		first.AddComponent<InputField>();
-		last.AddComponent<InputField>();
-		first.AddComponent<Tabify>().nextField = last.GetComponent<InputField>();
+		first.AddComponent<Tabify>().nextField = last.AddComponent<InputField>();
 		last.AddComponent<TableToGo>().okButton = ok;
 		Engine.Frame();
 	}

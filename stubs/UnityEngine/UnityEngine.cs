@@ -144,13 +144,14 @@ namespace UnityEngine {
 
 		public static void Frame() {
 			if (EventSystem.current != null) EventSystem.current.focused = EventSystem.current.currentSelectedGameObject;
+			Routine[] waiting = routines.ToArray();
 			MonoBehaviour[] behaviours = Active.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToArray();
 			foreach (MonoBehaviour behaviour in behaviours.Where(b => !b.started)) {
 				behaviour.started = true;
 				Call(behaviour, "Start");
 			}
 			foreach (MonoBehaviour behaviour in behaviours) Call(behaviour, "Update");
-			routines.RemoveAll(r => !r.Step());
+			foreach (Routine routine in waiting.Where(r => !r.Step())) routines.Remove(routine);
 			Input.down.Clear();
 			Input.up.Clear();
 		}
