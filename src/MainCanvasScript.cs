@@ -179,10 +179,12 @@ public class MainCanvasScript : MonoBehaviour
 			while (process.HasExited == false) {
 				yield return new WaitForSeconds (1);
 			}
-			// If no PNG was written, the path keeps no extension, so none of the later stages
-			// match and no toolpath is produced.
+			process.Dispose ();
+			// If no PNG was written, the working panel closes and the conversion stops.
 			if (File.Exists (RAWGRBL_Main.GetUserDocumentsPath () + "\\CalriZoCarver\\BluePrints\\Temp\\" + myFile + "zxcv.png") == false) {
 				myMain.currentFile = RAWGRBL_Main.GetUserDocumentsPath () + "\\CalriZoCarver\\BluePrints\\Temp\\" + myFile;
+				PanelWorking.SetActive (false);
+				yield break;
 			} else {
 				myMain.currentFile = RAWGRBL_Main.GetUserDocumentsPath () + "\\CalriZoCarver\\BluePrints\\Temp\\" + myFile + "zxcv.png";
 			}
@@ -207,6 +209,7 @@ public class MainCanvasScript : MonoBehaviour
 			while (process.HasExited == false) {
 				yield return new WaitForSeconds (1);
 			}
+			process.Dispose ();
 			myMain.currentFile = RAWGRBL_Main.GetUserDocumentsPath () + "\\CalriZoCarver\\BluePrints\\Temp\\" + myFile.Replace ("zxcv", "") + ".svg";
 		}
 		if (myMain.currentFile.ToUpper ().EndsWith (".SVG")) {
@@ -224,6 +227,12 @@ public class MainCanvasScript : MonoBehaviour
 			yield return new WaitForSeconds (2);
 			while (process.HasExited == false) {
 				yield return new WaitForSeconds (1);
+			}
+			process.Dispose ();
+			// A helper that wrote no .nc stops the conversion here, with the working panel closed.
+			if (File.Exists (RAWGRBL_Main.GetUserDocumentsPath () + "\\CalriZoCarver\\BluePrints\\User\\" + myFile + ".nc") == false) {
+				PanelWorking.SetActive (false);
+				yield break;
 			}
 			// Refreshes the listing to the folder that the .nc was written to.
 			myMain.ShowDirectoryContents (RAWGRBL_Main.GetUserDocumentsPath () + @"\CalriZoCarver\BluePrints\User\");

@@ -95,6 +95,13 @@ public class JobTests : IDisposable {
 		Assert.True(Shown("file_shape.nc") && Player.main.currentFile.EndsWith("shape.nc"));
 		Click("Button_ExecuteSimulation");
 		Assert.True(Drawing.positionCount > 4);
+		foreach (string broken in new[] { "broken.png", "broken.bmp" }) {
+			File.WriteAllText(BluePrints + broken, "");
+			Player.Run("book");
+			Player.main.ShowDirectoryContents(BluePrints.TrimEnd('/'));
+			Click("file_" + broken);
+			Assert.False(Shown("PanelWorking") || Shown("Button_ExecuteSimulation"));
+		}
 	}
 
 	[Fact]

@@ -6,6 +6,9 @@ using System.IO;
 static class Jpg2Png {
 	static void Main(string[] args) {
 		using (Bitmap picture = new Bitmap(File.OpenRead(args[0])))
-		using (FileStream png = File.Create(args[1])) picture.Save(png, ImageFormat.Png);
+		using (MemoryStream png = new MemoryStream()) {
+			picture.Save(png, ImageFormat.Png);
+			File.WriteAllBytes(args[1], png.ToArray());
+		}
 	}
 }
