@@ -59,8 +59,7 @@ public class MainCanvasScript : MonoBehaviour
 					dirname = dirname.Replace ("\\\\", "\\");
 					myMain.ShowDirectoryContents (dirname);
 				} else if (result.gameObject.name.StartsWith ("file_")) {
-					string dirname = myMain.GetCurrentDirectory () + "\\" + result.gameObject.GetComponent<Text> ().text;
-					HandleFile (dirname);
+					HandleFile (myMain.GetCurrentDirectory () + "\\" + result.gameObject.GetComponent<Text> ().text);
 
 				} else if (result.gameObject.name == "Button_ExecuteSimulation") {
 					StartCoroutine (myMain.ExecuteSimulation ());
