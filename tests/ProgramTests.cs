@@ -9,8 +9,8 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each job through the Player's scene and clicks; Documents is a scratch folder.</summary>
-public class JobTests : IDisposable {
+/// <summary>What the program does, through the Player's scene and clicks; Documents is a scratch folder.</summary>
+public class ProgramTests : IDisposable {
 	static readonly string BluePrints = RAWGRBL_Main.GetUserDocumentsPath() + "/CalriZoCarver/BluePrints/";
 	static readonly string log = RAWGRBL_Main.GetUserDocumentsPath() + "/grbl.log";
 	Process grbl;
